@@ -115,7 +115,7 @@ namespace ChromeHelper {
          */
         public static void ActivateWindow(IntPtr hWnd) {
             // A zero handle is skipped so no Win32 call is made for a missing window.
-            if (hWnd != System.IntPtr.Zero) {
+            if (hWnd != IntPtr.Zero) {
                 // Shows the window in its normal state first, which also undoes a minimized state
                 // before the focus request.
                 ShowWindow(hWnd, (int)SHOW_COMMAND.SW_SHOWNORMAL);
@@ -156,7 +156,7 @@ namespace ChromeHelper {
                        // Always returning true makes the enumeration visit every top-level window
                        // rather than stopping at the first match.
                        return true;  // Continue to next window handle.
-                     }, System.IntPtr.Zero);
+                     }, IntPtr.Zero);
             return windowHandles;
         }
 
